@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace Common.Infrastructure.Net
+{
+    public class HttpHp
+    {
+        public static async Task<string> RequestOneUrlAnswerString(string requestUrl, string requestMethod,
+            byte[] requestData, string requestCookieStr)
+        {
+            try
+            {
+                return await Task.Run(() =>
+                {
+                    try
+                    {
+                        ServicePointManager.DefaultConnectionLimit = 50;
+
+                        var httpRequest = WebRequest.CreateHttp(requestUrl);
+
+                        httpRequest.KeepAlive = false;
+                        httpRequest.Timeout = 5000;
+
+                        if (httpRequest != null)
+                        {
+                            httpRequest.Method = requestMethod;
+
+                            if (requestMethod.ToLower().Trim().Equals("post") && requestData != null && requestData.Length != 0)
+                            {
+                                httpRequest.ContentType = "application/json";
+
+                                Stream stream = httpRequest.GetRequestStream();
+
+                                stream.Write(requestData, 0, requestData.Length);
+                                stream.Close();
+                            }
+
+                            using (var httpResponse = httpRequest.GetResponse() as HttpWebResponse)
+                            {
+                                if (httpResponse == null)
+                                    return string.Empty;
+
+                                var _Reader = httpResponse.GetResponseStream();
+                                using (var _Streamre = new StreamReader(_Reader))
+                                {
+                                    return _Streamre.ReadToEnd();
+                                }
+                            }
+                        }
+                        else
+                            return string.Empty;
+                    }
+                    catch
+                    {
+                        return string.Empty;
+                    }
+                });
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+    }
+}
