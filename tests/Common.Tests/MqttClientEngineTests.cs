@@ -89,7 +89,7 @@ namespace Common.Tests
         }
 
         [Fact]
-        public async Task PublishedTextAndBytesReachTheSubscriber()
+        public async Task PublishedTextBytesAndEmptyPayloadReachTheSubscriber()
         {
             await ConnectEngine("test/text", "test/bytes");
 
@@ -102,6 +102,9 @@ namespace Common.Tests
             var bytes = Receive();
             Assert.Equal("test/bytes", bytes.Topic);
             Assert.Equal(new byte[] { 0x00, 0xFF, 0x10 }, bytes.Payload);
+
+            await MqttClientEngine.PublishTopic("test/text");
+            Assert.Empty(Receive().Payload);
         }
 
         [Fact]
