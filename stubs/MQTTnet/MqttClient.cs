@@ -129,8 +129,7 @@ namespace MQTTnet.Client
             var subAck = new TaskCompletionSource<bool>();
             _subAcks[packetId] = subAck;
             var body = new MemoryStream();
-            body.WriteByte((byte)(packetId >> 8));
-            body.WriteByte((byte)packetId);
+            WriteUInt16(body, packetId);
             WriteString(body, topic);
             body.WriteByte((byte)qos);
             await WriteAsync(CurrentStream(), 0x82, body.ToArray());
@@ -147,9 +146,7 @@ namespace MQTTnet.Client
             WriteString(body, applicationMessage.Topic);
             if (qos > 0)
             {
-                var packetId = NextPacketId();
-                body.WriteByte((byte)(packetId >> 8));
-                body.WriteByte((byte)packetId);
+                WriteUInt16(body, NextPacketId());
             }
             var payload = applicationMessage.Payload ?? new byte[] { };
             body.Write(payload, 0, payload.Length);
@@ -162,9 +159,7 @@ namespace MQTTnet.Client
             WriteString(body, "MQTT");
             body.WriteByte(4); // 协议级别：3.1.1
             body.WriteByte((byte)((options.CleanSession ? 0x02 : 0) | (options.UserName != null ? 0x80 : 0) | (options.Password != null ? 0x40 : 0)));
-            var keepAlive = (int)options.KeepAlivePeriod.TotalSeconds;
-            body.WriteByte((byte)(keepAlive >> 8));
-            body.WriteByte((byte)keepAlive);
+            WriteUInt16(body, (int)options.KeepAlivePeriod.TotalSeconds);
             WriteString(body, options.ClientId ?? "");
             if (options.UserName != null)
             {
@@ -254,10 +249,7 @@ namespace MQTTnet.Client
                 await Task.Delay(keepAlivePeriod);
                 try
                 {
-                    if (_tcpClient == tcpClient)
-                    {
-                        await WriteAsync(stream, 0xC0, new byte[] { }); // PINGREQ
-                    }
+                    await WriteAsync(stream, 0xC0, new byte[] { }); // PINGREQ；连接已断开时写入失败，ConnectionLost不重复处理
                 }
                 catch
                 {
@@ -309,9 +301,17 @@ namespace MQTTnet.Client
         private static void WriteString(Stream stream, string value)
         {
             var bytes = Encoding.UTF8.GetBytes(value);
-            stream.WriteByte((byte)(bytes.Length >> 8));
-            stream.WriteByte((byte)bytes.Length);
+            WriteUInt16(stream, bytes.Length);
             stream.Write(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>
+        /// 写入两字节整数（高字节在前）
+        /// </summary>
+        private static void WriteUInt16(Stream stream, int value)
+        {
+            stream.WriteByte((byte)(value >> 8));
+            stream.WriteByte((byte)value);
         }
 
         /// <summary>
