@@ -117,10 +117,11 @@ namespace Common.MqttNets
                     {
                         await CloudMqttClient.ConnectAsync(mqttNetOptions, CancellationToken.None);
                     }
-                    CloudMqttClient.PublishAsync(publishTopic);
+                    await CloudMqttClient.PublishAsync(publishTopic);
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             });
         }

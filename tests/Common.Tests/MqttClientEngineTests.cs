@@ -114,6 +114,8 @@ namespace Common.Tests
             StopBroker();
             await Task.Delay(TimeSpan.FromSeconds(3));
             Assert.False(MqttClientEngine.CloudMqttClient.IsConnected);
+            // 服务器不可连接时，发布失败须告知调用方
+            await Assert.ThrowsAnyAsync<Exception>(() => MqttClientEngine.PublishTopic("test/again", "lost"));
             StartBroker();
 
             var deadline = DateTime.UtcNow.AddSeconds(20);

@@ -31,10 +31,11 @@ namespace Common.Infrastructure.Net
                             {
                                 httpRequest.ContentType = "application/json";
 
-                                Stream stream = httpRequest.GetRequestStream();
-
-                                stream.Write(requestData, 0, requestData.Length);
-                                stream.Close();
+                                using (Stream stream = httpRequest.GetRequestStream())
+                                {
+                                    stream.Write(requestData, 0, requestData.Length);
+                                    stream.Close();
+                                }
                             }
 
                             using (var httpResponse = httpRequest.GetResponse() as HttpWebResponse)
