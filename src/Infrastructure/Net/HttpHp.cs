@@ -43,10 +43,10 @@ namespace Common.Infrastructure.Net
                                 if (httpResponse == null)
                                     return string.Empty;
 
-                                var _Reader = httpResponse.GetResponseStream();
-                                using (var _Streamre = new StreamReader(_Reader))
+                                var responseStream = httpResponse.GetResponseStream();
+                                using (var streamReader = new StreamReader(responseStream))
                                 {
-                                    return _Streamre.ReadToEnd();
+                                    return streamReader.ReadToEnd();
                                 }
                             }
                         }

@@ -27,8 +27,7 @@ namespace Common.Infrastructure.Net
                 string resStr = await HttpHp.RequestOneUrlAnswerString(reqUrl, "Post",
                     Encoding.UTF8.GetBytes(json), null);
 
-                var response = resStr.DeserializeJsonFromObj<Dtos.BaseNetFwResPackDto<TResult>>();
-                return response;
+                return resStr.DeserializeJsonFromObj<Dtos.BaseNetFwResPackDto<TResult>>();
             }
             catch (Exception)
             {
