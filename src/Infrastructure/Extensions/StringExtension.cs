@@ -17,17 +17,15 @@ namespace Common.Infrastructure.Extensions
         /// <returns></returns>
         public static T DeserializeJsonFromObj<T>(this string json) where T : class
         {
-            T jsonObj = null;
-            JavaScriptSerializer JsonSerializer = new JavaScriptSerializer();
-            jsonObj = JsonSerializer.Deserialize<T>(json);
-            return jsonObj;
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            return serializer.Deserialize<T>(json);
         }
 
         public static string MapPath(this string path)
         {
-            string _appBasePath = AppDomain.CurrentDomain.BaseDirectory;
+            string appBasePath = AppDomain.CurrentDomain.BaseDirectory;
             path = path.Replace("~/", "").TrimStart('/').Replace('/', '\\');
-            return Path.Combine(_appBasePath, path);
+            return Path.Combine(appBasePath, path);
         }
     }
 }
