@@ -81,7 +81,7 @@ namespace Common.Infrastructure.Security
         /// <returns></returns>
         public static string AesDecrypt(string pToDecrypt, string key)
         {
-            byte[] toEncryptArray = System.Convert.FromBase64String(pToDecrypt);
+            byte[] toDecryptArray = System.Convert.FromBase64String(pToDecrypt);
             RijndaelManaged rm = new RijndaelManaged
             {
                 Key = Encoding.UTF8.GetBytes(key),
@@ -91,7 +91,7 @@ namespace Common.Infrastructure.Security
             };
 
             ICryptoTransform cTransform = rm.CreateDecryptor();
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
             return Encoding.UTF8.GetString(resultArray);
         }
         #endregion
