@@ -1,6 +1,5 @@
 using System.IO;
 using Common.Infrastructure.Extensions;
-using Newtonsoft.Json;
 
 namespace Common.BCL.IO
 {
