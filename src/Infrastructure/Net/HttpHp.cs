@@ -34,7 +34,6 @@ namespace Common.Infrastructure.Net
                                 using (Stream stream = httpRequest.GetRequestStream())
                                 {
                                     stream.Write(requestData, 0, requestData.Length);
-                                    stream.Close();
                                 }
                             }
 
